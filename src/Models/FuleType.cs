@@ -1,0 +1,48 @@
+using System.ComponentModel;
+using System.Collections.ObjectModel;
+using System.Reflection;
+
+namespace AutoBuddy.Models
+{
+    public class FuleTypeClass : INotifyPropertyBase
+    {
+        public int TypeId { get; set; }
+        public string TypeDesc { get; set; }
+    }
+
+
+    /// <summary>
+    /// Builds the fuel type list once from the enum fields that carry a DescriptionAttribute, in
+    /// field order.
+    /// </summary>
+    public static class FuleTypeHelper
+    {
+        private static readonly ObservableCollection<FuleTypeClass> typeList = new ObservableCollection<FuleTypeClass>();
+
+        static FuleTypeHelper()
+        {
+            var type = typeof(DescriptionAttribute);
+            // Ids start at 1 and count only described fields, so they follow declaration order and
+            // need not match the enum's numeric values.
+            int index = 1;
+            foreach (var field in typeof(FuleType).GetFields())
+            {
+                var attries = field.GetCustomAttributes(type, true);
+                if (attries.Length > 0)
+                {
+                    typeList.Add(new FuleTypeClass { TypeId = index, TypeDesc = (attries[0] as DescriptionAttribute).Description });
+                    index++;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Hands out the one shared collection, so any change a caller makes is seen by every other
+        /// caller.
+        /// </summary>
+        public static ObservableCollection<FuleTypeClass> GetList()
+        {
+            return typeList;
+        }
+    }
+}
