@@ -4,6 +4,18 @@ using System.Reflection;
 
 namespace AutoBuddy.Models
 {
+    public enum FuleType
+    {
+        [Description("0#柴油")]
+        CY0 = 1,
+        [Description("90#汽油")]
+        WQ90 = 2,
+        [Description("93#汽油")]
+        WQ93 = 3,
+        [Description("97#汽油")]
+        WQ97 = 4
+    }
+
     public class FuleTypeClass : INotifyPropertyBase
     {
         public int TypeId { get; set; }
