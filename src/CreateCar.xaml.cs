@@ -205,17 +205,16 @@ namespace AutoBuddy
 					var oriHeight = oriImage.PixelHeight;
 
 					WriteableBitmap wb;
-					// Integer division picks the crop side, so ratios only coarsely compared. For
-					// 1600x900, 13 > 10, so a 1200x900 region is kept from the top-left and the
-					// rest is cut off. Near-4:3 images land in the else branch and are stretched
-					// rather than cropped.
-					if (oriWidth / 120 > oriHeight / 90)
+					// The aspect ratio is compared exactly with 4:3. For 1600x900 a 1200x900
+					// region is kept from the top-left and the rest is cut off; only 4:3 images
+					// are scaled whole.
+					if (oriWidth * 90 > oriHeight * 120)
 					{
 						wb = new WriteableBitmap(oriHeight * 120 / 90, oriHeight);
 						wb.Render(new Image { Source = oriImage, Width = oriWidth, Height = oriHeight }, new TranslateTransform { X = 0, Y = 0 });
 						wb.Invalidate();
 					}
-					else if (oriWidth / 120 < oriHeight / 90)
+					else if (oriWidth * 90 < oriHeight * 120)
 					{
 						wb = new WriteableBitmap(oriWidth, oriWidth * 90 / 120);
 						wb.Render(new Image { Source = oriImage, Width = oriWidth, Height = oriHeight }, new TranslateTransform { X = 0, Y = 0 });

@@ -140,10 +140,12 @@ namespace AutoBuddy
                 }
                 //当前引用类型，用于列表选择
                 curFuleType = plist[(int)(lastPrice.Fuletype)-1];
-                // Setting SelectedItem raises refuleType_SelectionChanged. That handler can
-                // replace lastPrice with the newest stored price of this type and overwrite the
-                // price box. The next step writes the record's own price back.
+                // Setting SelectedItem raises refuleType_SelectionChanged, which replaces
+                // lastPrice with the newest stored price of this type; the record's own price is
+                // kept, shown and compared with on save.
+                var recordPrice = lastPrice;
                 this.refuleType.SelectedItem = curFuleType;//选择列表
+                lastPrice = recordPrice;
                 //油价
                 this.refulePrice.Text = lastPrice.Price.ToString();
                 //车辆信息
@@ -179,7 +181,7 @@ namespace AutoBuddy
             bool isok = false;
             // The comparison takes another record of the same car dated on or before the chosen
             // day. The edited record is excluded so its own old mileage does not block the save.
-            var maxdata = dbConn.Refuels.Where(r => r.Id != curRefuel.Id && r.CarId == curRefuel.CarId && r.Date <= date.Date).OrderByDescending(r => r.Date).OrderByDescending(r => r.Id).FirstOrDefault();
+            var maxdata = dbConn.Refuels.Where(r => r.Id != curRefuel.Id && r.CarId == curRefuel.CarId && r.Date <= date.Date).OrderByDescending(r => r.Date).ThenByDescending(r => r.Id).FirstOrDefault();
             if (maxdata == null)//如果没有数据则直接成立
             {
                 isok = true;
@@ -297,7 +299,7 @@ namespace AutoBuddy
             {
                 curFuleType = (FuleTypeClass)refuleType.SelectedItem;                
                 var type = (FuleType)curFuleType.TypeId;
-                var tmpdatas = dbConn.Prices.Where(p => (int)p.Fuletype == (int)type).OrderByDescending(p => p.Date).OrderByDescending(p => p.Id);
+                var tmpdatas = dbConn.Prices.Where(p => (int)p.Fuletype == (int)type).OrderByDescending(p => p.Date).ThenByDescending(p => p.Id);
                 if (tmpdatas.Count() == 0)
                 {
                     // An Id 0 placeholder makes the next save insert a price. The price box keeps

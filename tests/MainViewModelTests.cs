@@ -86,6 +86,23 @@ namespace AutoBuddy.Tests
         }
 
         [Fact]
+        public void LatestDatedRefuelIsLastEvenWhenInsertedFirst()
+        {
+            var car = new CarModel { Name = "A" };
+            NewDatabase(car);
+            var vm = new MainViewModel(car.Id);
+            vm.CurrentFuleType = vm.FuleTypeList[2];
+
+            vm.InsertRefule(2000, 300f, true, 7.5f, 40f, DateTime.Today.AddDays(-1));
+            vm.InsertRefule(1000, 150f, true, 7.5f, 20f, DateTime.Today.AddDays(-5));
+
+            Assert.Equal(2000, vm.LastRefuel.Mileage);
+            Assert.Equal(new[] { 2000, 1000 }, vm.RefuelList.Select(r => r.Mileage));
+            Assert.False(vm.IsValidMileage(1500));
+            Assert.Equal(2000, new MainViewModel(car.Id).LastRefuel.Mileage);
+        }
+
+        [Fact]
         public void CarWithRefuelsBringsInTheTypeOfItsLastRefuel()
         {
             var car = new CarModel { Name = "A" };

@@ -207,10 +207,9 @@ namespace AutoBuddy.ViewModels
                 if (value != null)
                 {
                     _currentCar = value;
-                    // The second OrderByDescending replaces the first, so rows end up ordered by
-                    // Id alone, newest insert first; RefuelList takes index 0 as the latest
-                    // refuel.
-                    RefuelList = new ObservableCollection<RefuelModel>(dbConn.Refuels.Where(r => r.CarId == _currentCar.Id).OrderByDescending(r => r.Date).OrderByDescending(r => r.Id));
+                    // Newest date first, the later insert first on the same date; RefuelList
+                    // takes index 0 as the latest refuel.
+                    RefuelList = new ObservableCollection<RefuelModel>(dbConn.Refuels.Where(r => r.CarId == _currentCar.Id).OrderByDescending(r => r.Date).ThenByDescending(r => r.Id));
                     // Id 0 marks the placeholder, which has no price row to look up.
                     if (_lastRefuel.Id != 0)
                     {
@@ -271,7 +270,7 @@ namespace AutoBuddy.ViewModels
             dbConn.SubmitChanges();
 
             // Reloading the list recomputes LastRefuel, totals and averages from the stored rows.
-            this.RefuelList = new ObservableCollection<RefuelModel>(dbConn.Refuels.Where(r => r.CarId == _currentCar.Id).OrderByDescending(r => r.Date).OrderByDescending(r => r.Id));
+            this.RefuelList = new ObservableCollection<RefuelModel>(dbConn.Refuels.Where(r => r.CarId == _currentCar.Id).OrderByDescending(r => r.Date).ThenByDescending(r => r.Id));
         }
 
         /// <summary>
