@@ -256,7 +256,7 @@ namespace AutoBuddy
 		{
 			// Passes the must flag and the typed name on so they can come back with the chosen
 			// image. The description and default flag are not passed.
-			this.NavigationService.Navigate(new Uri("/SearchCar.xaml?must=" + this.doMust + "&key=" + this.tbCarName.Text, UriKind.Relative));
+			this.NavigationService.Navigate(new Uri("/SearchCar.xaml?must=" + this.doMust + "&key=" + Uri.EscapeDataString(this.tbCarName.Text), UriKind.Relative));
 		}
 	}
 }

@@ -72,9 +72,8 @@ namespace AutoBuddy
 
         private void viewCarImage_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // The name is appended without escaping, so spaces or '&' in it reach the search page
-            // as they stand.
-            NavigationService.Navigate(new Uri("/SearchCar.xaml?key=" + tbCarName.Text, UriKind.Relative));
+            // The name is escaped, so spaces or '&' in it reach the search page as they stand.
+            NavigationService.Navigate(new Uri("/SearchCar.xaml?key=" + Uri.EscapeDataString(tbCarName.Text), UriKind.Relative));
         }
 
 
@@ -209,13 +208,10 @@ namespace AutoBuddy
                 FontSize = 36,
                 Background = new SolidColorBrush(Colors.Transparent),
             };
-            // Only OK navigates home; the prompt shows no cancel button.
+            // Any result navigates home, the back key too, as the page has no car to edit.
             msgPrompt.Completed += (o, e) =>
             {
-                if (e.PopUpResult == PopUpResult.Ok)
-                {
-                    BackHome();
-                }
+                BackHome();
             };
             msgPrompt.Show();
         }

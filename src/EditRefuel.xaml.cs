@@ -66,11 +66,8 @@ namespace AutoBuddy
             prompt.Background=new SolidColorBrush(Colors.Transparent);
             prompt.Completed += (o, e) =>
             {
-                // Only Ok returns home. Any other result leaves the user on the page.
-                if (e.PopUpResult == PopUpResult.Ok)
-                {
-                    BackHome();
-                }
+                // Any result returns home, as the page has no record to edit.
+                BackHome();
             };
             prompt.Show();
         }
@@ -252,13 +249,18 @@ namespace AutoBuddy
                 dbConn.SubmitChanges();
                 curRefuel.PriceId = newPrice.Id;//写入油价对应的ID     
             }
+            else
+            {
+                // The shown price is a stored row, possibly of another fuel type chosen here.
+                curRefuel.PriceId = lastPrice.Id;
+            }
             curRefuel.Mileage = mileage;
             curRefuel.Spend = spend;
             curRefuel.Topup = istop;
             curRefuel.Capacity = capacity;
             curRefuel.Date = date;
 
-            // This persists the field changes, plus the new PriceId if one was set.
+            // This persists the field changes and the PriceId.
             dbConn.SubmitChanges();
             Alert("记录修改成功", BackHome,1000);
         }
@@ -326,11 +328,10 @@ namespace AutoBuddy
         //计算油量
         private void CalculateRefule()
         {
-            int money = 0;
+            float money = 0F;
             float price = 0F;
-            // Cost is parsed as an int, so a cost with decimals such as "100.5" fails and leaves
-            // litres unchanged. For example, 300 / 7.5 gives 40.
-            if (int.TryParse(refuelMoney.Text, out money) && float.TryParse(refulePrice.Text, out price))
+            // Cost is parsed as a float, as on save. For example, 300 / 7.5 gives 40.
+            if (float.TryParse(refuelMoney.Text, out money) && float.TryParse(refulePrice.Text, out price))
             {
                 // Zero or negative inputs leave the litres box as it is, which avoids division by
                 // zero.

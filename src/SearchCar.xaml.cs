@@ -19,6 +19,9 @@ namespace AutoBuddy
     {
         private bool doMust = false;
 
+        // 当前搜索的序号，旧搜索的翻页结果不再加入列表
+        private int searchNo = 0;
+
         readonly String GoogleApiKey = "YOUR_GOOGLE_API_KEY";
 
         // Constructor
@@ -71,6 +74,7 @@ namespace AutoBuddy
         private void GetSerchImage(String keyword, int page)
         {
             sProcessBar.IsIndeterminate = true;
+            int no = searchNo;
             int rsz = 8;
             int start = (page - 1) * 8;
             WebClient wc = new WebClient();
@@ -78,6 +82,10 @@ namespace AutoBuddy
             wc.DownloadStringAsync(new Uri("http://ajax.googleapis.com/ajax/services/search/images?v=1.0&lr=lang_zh-CN&rsz=" + rsz.ToString() + "&start=" + start.ToString() + "&q=" + HttpUtility.UrlEncode(keyword) + "&key=" + GoogleApiKey));
             wc.DownloadStringCompleted += (s, arg) =>
             {
+                if (no != searchNo)
+                {
+                    return;
+                }
                 if (arg.Error == null)
                 {
                     JsonResult jsonResult = null;
@@ -107,6 +115,12 @@ namespace AutoBuddy
                             GetSerchImage(keyword, page + 1);
                         }
                     }
+                    else
+                    {
+                        // 加载状态
+                        sProcessBar.IsIndeterminate = false;
+                        Alert("没有搜索到相关图片");
+                    }
                 }
                 else {
                     // 加载状态
@@ -128,6 +142,7 @@ namespace AutoBuddy
                 return;
             }
 
+            searchNo++;
             GetSerchImage(keyword, 1);
         }
 
@@ -139,6 +154,8 @@ namespace AutoBuddy
 
                 var filename = Guid.NewGuid().ToString() + ".jpg";
                 SearchResultView searchresult = (SearchResultView)SearchImageList.SelectedItem;
+                // 清除选择，返回后可再次点选同一图片
+                SearchImageList.SelectedIndex = -1;
                 WebClient wc = new WebClient();
                 wc.OpenReadAsync(new Uri(searchresult.ThumbUrl));
                 wc.OpenReadCompleted += (s, args) => {
