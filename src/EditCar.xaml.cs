@@ -33,7 +33,7 @@ namespace AutoBuddy
             base.OnNavigatedTo(e);
 
             // Reading QueryString["id"] throws if the key is absent; a non-numeric id or zero
-            // shows an error whose OK goes home.
+            // shows an error that goes home when closed.
             if (!Int32.TryParse(NavigationContext.QueryString["id"], out carId))
             {
                 Message("参数错误", "传入的参数错误");
