@@ -39,10 +39,10 @@ namespace AutoBuddy.Models
             int index = 1;
             foreach (var field in typeof(FuleType).GetFields())
             {
-                var attries = field.GetCustomAttributes(type, true);
-                if (attries.Length > 0)
+                var attributes = field.GetCustomAttributes(type, true);
+                if (attributes.Length > 0)
                 {
-                    typeList.Add(new FuleTypeClass { TypeId = index, TypeDesc = (attries[0] as DescriptionAttribute).Description });
+                    typeList.Add(new FuleTypeClass { TypeId = index, TypeDesc = (attributes[0] as DescriptionAttribute).Description });
                     index++;
                 }
             }

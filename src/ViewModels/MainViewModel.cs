@@ -247,15 +247,15 @@ namespace AutoBuddy.ViewModels
             //se o valor do combustivel for diferente insere novo
             if ((this.LastPrice == null) || (price != this.LastPrice.Price))
             {
-                var priceToInse = new PriceModel() { Fuletype = (FuleType)this.CurrentFuleType.TypeId, Price = price, Date = date };
-                dbConn.Prices.InsertOnSubmit(priceToInse);
+                var priceToInsert = new PriceModel() { Fuletype = (FuleType)this.CurrentFuleType.TypeId, Price = price, Date = date };
+                dbConn.Prices.InsertOnSubmit(priceToInsert);
                 // Submitting before building the refuel gives the new price its generated Id,
                 // which PriceId needs.
                 dbConn.SubmitChanges();
-                this.LastPrice = priceToInse;
+                this.LastPrice = priceToInsert;
             }
 
-            var refueltoinse = new RefuelModel()
+            var refuelToInsert = new RefuelModel()
             {
                 Mileage = mileage,
                 Spend = money,
@@ -266,7 +266,7 @@ namespace AutoBuddy.ViewModels
                 Date = date
             };
 
-            dbConn.Refuels.InsertOnSubmit(refueltoinse);
+            dbConn.Refuels.InsertOnSubmit(refuelToInsert);
             dbConn.SubmitChanges();
 
             // Reloading the list recomputes LastRefuel, totals and averages from the stored rows.
@@ -281,7 +281,7 @@ namespace AutoBuddy.ViewModels
         {
             DateTime startDate;
             DateTime curDate = DateTime.Now;
-            var curMonth = new DateTime(curDate.Year, DateTime.Now.Month, 1);
+            var curMonth = new DateTime(curDate.Year, curDate.Month, 1);
             var endDate = curMonth.AddMonths(1);
             if (month == 6)
             {
