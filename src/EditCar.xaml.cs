@@ -48,7 +48,7 @@ namespace AutoBuddy
 
             // curCar stays attached to dbConn; the save and delete handlers change it through this
             // same context, and both assume it was found.
-            curCar = (from CarModel c in dbConn.Cars
+            curCar = (from c in dbConn.Cars
                       where c.Id == carId
                       select c).FirstOrDefault();
 
@@ -84,7 +84,7 @@ namespace AutoBuddy
             curCar.Name = tbCarName.Text;
             curCar.Desc = tbCarDesc.Text;
             // An indeterminate checkbox counts as not default.
-            curCar.IsDefault = cbCarDefault.IsChecked == null ? false : (bool)cbCarDefault.IsChecked;
+            curCar.IsDefault = cbCarDefault.IsChecked ?? false;
 
             if (string.IsNullOrEmpty(curCar.Name))
             {
@@ -94,7 +94,7 @@ namespace AutoBuddy
 
             // Excluding the car's own id lets a car be saved under its unchanged name; the match
             // is on exact name only.
-            if ((from CarModel c in dbConn.Cars
+            if ((from c in dbConn.Cars
                                     where c.Id != carId && c.Name == curCar.Name
                                     select c.Name).Count() > 0)
             {
@@ -107,7 +107,7 @@ namespace AutoBuddy
                 // Another car already holds the default flag, so the save waits for the user's
                 // answer and the return below skips the immediate submit; both branches of the
                 // prompt end in one submit.
-                if ((from CarModel c in dbConn.Cars
+                if ((from c in dbConn.Cars
                                         where c.Id != carId && c.IsDefault == true
                                         select c.Name).Count() > 0)
                 {
@@ -124,7 +124,7 @@ namespace AutoBuddy
                     {
                         if (o.PopUpResult == PopUpResult.Ok)
                         {
-                            (from CarModel c in dbConn.Cars
+                            (from c in dbConn.Cars
                              where c.IsDefault == true
                              select c).FirstOrDefault().IsDefault = false;
                         }
@@ -178,7 +178,7 @@ namespace AutoBuddy
                     }
 
                     // 删除加油记录
-                    dbConn.Refuels.DeleteAllOnSubmit((from RefuelModel r in dbConn.Refuels
+                    dbConn.Refuels.DeleteAllOnSubmit((from r in dbConn.Refuels
                                                       where r.CarId == curCar.Id
                                                       select r));
 
