@@ -110,8 +110,8 @@ namespace AutoBuddy
                     return;
                 }
                 //类型列表
-                var plist = FuleTypeHelper.GetList();
-                this.refuleType.ItemsSource= plist;
+                var typeList = FuleTypeHelper.GetList();
+                this.refuleType.ItemsSource= typeList;
                 //是否加满
                 this.refuleTopup.IsChecked = curRefuel.Topup;
                 //加油量
@@ -136,7 +136,7 @@ namespace AutoBuddy
                     };
                 }
                 //当前引用类型，用于列表选择
-                curFuleType = plist[(int)(lastPrice.Fuletype)-1];
+                curFuleType = typeList[(int)(lastPrice.Fuletype)-1];
                 // Setting SelectedItem raises refuleType_SelectionChanged, which replaces
                 // lastPrice with the newest stored price of this type; the record's own price is
                 // kept, shown and compared with on save.
@@ -178,8 +178,8 @@ namespace AutoBuddy
             bool isok = false;
             // The comparison takes another record of the same car dated on or before the chosen
             // day. The edited record is excluded so its own old mileage does not block the save.
-            var maxdata = dbConn.Refuels.Where(r => r.Id != curRefuel.Id && r.CarId == curRefuel.CarId && r.Date <= date.Date).OrderByDescending(r => r.Date).ThenByDescending(r => r.Id).FirstOrDefault();
-            if (maxdata == null)//如果没有数据则直接成立
+            var prevRefuel = dbConn.Refuels.Where(r => r.Id != curRefuel.Id && r.CarId == curRefuel.CarId && r.Date <= date.Date).OrderByDescending(r => r.Date).ThenByDescending(r => r.Id).FirstOrDefault();
+            if (prevRefuel == null)//如果没有数据则直接成立
             {
                 isok = true;
             }
@@ -187,7 +187,7 @@ namespace AutoBuddy
             {
                 // The mileage must be strictly greater than that earlier record's. Equal mileage
                 // is rejected.
-                isok = mileage > maxdata.Mileage;
+                isok = mileage > prevRefuel.Mileage;
             }
             if (!isok)
             {
@@ -301,8 +301,8 @@ namespace AutoBuddy
             {
                 curFuleType = (FuleTypeClass)refuleType.SelectedItem;                
                 var type = (FuleType)curFuleType.TypeId;
-                var tmpdatas = dbConn.Prices.Where(p => (int)p.Fuletype == (int)type).OrderByDescending(p => p.Date).ThenByDescending(p => p.Id);
-                if (tmpdatas.Count() == 0)
+                var typePrices = dbConn.Prices.Where(p => p.Fuletype == type).OrderByDescending(p => p.Date).ThenByDescending(p => p.Id);
+                if (typePrices.Count() == 0)
                 {
                     // An Id 0 placeholder makes the next save insert a price. The price box keeps
                     // whatever the user typed.
@@ -318,7 +318,7 @@ namespace AutoBuddy
                 {
                     // Choosing another type shows its newest stored price and recalculates litres
                     // through the price TextChanged handler.
-                    lastPrice = tmpdatas.FirstOrDefault();
+                    lastPrice = typePrices.FirstOrDefault();
                     //刷新油价
                     this.refulePrice.Text = lastPrice.Price.ToString();
                 }
