@@ -53,10 +53,10 @@ namespace AutoBuddy
 					{
 						// The image parameter is a bare file name under temp. If that file is
 						// missing, carImage stays empty and the car is saved without a photo.
-						var carHash = "temp\\" + NavigationContext.QueryString["image"];
-						if (isostore.FileExists(carHash))
+						var tempPath = "temp\\" + NavigationContext.QueryString["image"];
+						if (isostore.FileExists(tempPath))
 						{
-							using (var stream = isostore.OpenFile(carHash, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+							using (var stream = isostore.OpenFile(tempPath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
 							{
 								var img = new BitmapImage();
 								img.SetSource(stream);
@@ -71,7 +71,7 @@ namespace AutoBuddy
 		}
 
 
-		private void Alert(string message, System.Action action = null, int hidetime = 2000)
+		private void Alert(string message, Action action = null, int hidetime = 2000)
 		{
 			ToastPrompt toast = new ToastPrompt();
 			toast.Message = message;
@@ -110,7 +110,7 @@ namespace AutoBuddy
 				return;
 			}
 
-			var dbConn = new AutoBuddy.Models.Database(AutoBuddy.Models.Database.ConnectionString);
+			var dbConn = new Database(Database.ConnectionString);
 			if (dbConn.Cars.Where(c => c.Name.Equals(carName)).Count() > 0)
 			{
 				Alert("车辆名称已存在");
@@ -127,7 +127,7 @@ namespace AutoBuddy
 						Title = "默认车辆已设定",
 						Message = "是否替换默认车辆？",
 						FontSize = 36,
-						Background = new SolidColorBrush() { Color = System.Windows.Media.Colors.Transparent },
+						Background = new SolidColorBrush() { Color = Colors.Transparent },
 						IsCancelVisible = true,
 					};
 					// This handler runs after the click handler has returned. It reuses the
@@ -175,7 +175,7 @@ namespace AutoBuddy
 
 		private void SaveCar(string name, string desc, bool def)
 		{
-			var dbConn = new AutoBuddy.Models.Database(AutoBuddy.Models.Database.ConnectionString);
+			var dbConn = new Database(Database.ConnectionString);
 
 			var newcar = new CarModel()
 			{
@@ -194,9 +194,9 @@ namespace AutoBuddy
 						isostore.CreateDirectory("carimage");
 					}
 
-					var carHash = "temp\\" + this.carImage;
+					var tempPath = "temp\\" + this.carImage;
 					var oriImage = new BitmapImage();
-					using (var stream = isostore.OpenFile(carHash, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+					using (var stream = isostore.OpenFile(tempPath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
 					{
 						oriImage.SetSource(stream);
 					}
@@ -236,7 +236,7 @@ namespace AutoBuddy
 
 					// The temp file is removed only after the thumbnail is written. The same file
 					// name is then stored on the car and names the file under carimage.
-					isostore.DeleteFile("temp\\" + this.carImage);
+					isostore.DeleteFile(tempPath);
 				}
 
 				newcar.Image = this.carImage;
