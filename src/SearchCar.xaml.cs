@@ -57,8 +57,8 @@ namespace AutoBuddy
         {
             ToastPrompt toast = new ToastPrompt();
             toast.Message = message;
-            toast.Opacity = 0.9d;
-            toast.FontSize = 36D;
+            toast.Opacity = 0.9;
+            toast.FontSize = 36;
             toast.MillisecondsUntilHidden = hidetime;
             if (action != null)
             {
@@ -71,12 +71,12 @@ namespace AutoBuddy
         }
         
 
-        private void GetSerchImage(String keyword, int page)
+        private void GetSearchImage(String keyword, int page)
         {
             sProcessBar.IsIndeterminate = true;
             int no = searchNo;
             int rsz = 8;
-            int start = (page - 1) * 8;
+            int start = (page - 1) * rsz;
             WebClient wc = new WebClient();
             wc.Headers["Referer"] = "http://www.sample-site.example";
             wc.DownloadStringAsync(new Uri("http://ajax.googleapis.com/ajax/services/search/images?v=1.0&lr=lang_zh-CN&rsz=" + rsz.ToString() + "&start=" + start.ToString() + "&q=" + HttpUtility.UrlEncode(keyword) + "&key=" + GoogleApiKey));
@@ -89,13 +89,8 @@ namespace AutoBuddy
                 if (arg.Error == null)
                 {
                     JsonResult jsonResult = null;
-                    using (MemoryStream stream = new MemoryStream())
+                    using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(arg.Result)))
                     {
-                        UTF8Encoding utfencoding = new UTF8Encoding();
-                        byte[] bs = utfencoding.GetBytes(arg.Result);
-                        stream.Write(bs, 0, bs.Length);
-                        stream.Position = 0;
-
                         DataContractJsonSerializer ds = new DataContractJsonSerializer(typeof(JsonResult));
                         jsonResult = (JsonResult)ds.ReadObject(stream);
                     }
@@ -112,7 +107,7 @@ namespace AutoBuddy
                         // 翻页
                         if (jsonResult.responseData.cursor.pages.Count > page && page < 6)
                         {
-                            GetSerchImage(keyword, page + 1);
+                            GetSearchImage(keyword, page + 1);
                         }
                     }
                     else
@@ -143,7 +138,7 @@ namespace AutoBuddy
             }
 
             searchNo++;
-            GetSerchImage(keyword, 1);
+            GetSearchImage(keyword, 1);
         }
 
         private void SearchImageList_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -180,7 +175,7 @@ namespace AutoBuddy
                         sProcessBar.IsIndeterminate = false;
 
                         // 跳转
-                        base.NavigationService.Navigate(new Uri("/CreateCar.xaml?must=" + doMust.ToString() + "&image=" + filename, UriKind.Relative));
+                        NavigationService.Navigate(new Uri("/CreateCar.xaml?must=" + doMust.ToString() + "&image=" + filename, UriKind.Relative));
                     }
                     else
                     {
